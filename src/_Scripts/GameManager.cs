@@ -44,8 +44,8 @@ public class GameManager : MonoBehaviour
 
         InstantiateDestory(sourceTreeDestroyEffect_01, ref treeDestroyEffectList_, 5);
         InstantiateDestory(sourceTreeDestroyEffect_02, ref treeDestroy02EffectList_, 5);
-        InstantiateDestory(sourceCactusDestroy_02, ref cactus01DestroyEffectList_, 5);
-        InstantiateDestory(sourceCactusDestroy_01, ref cactus02DestroyEffectList_, 5);
+        InstantiateDestory(sourceCactusDestroy_01, ref cactus01DestroyEffectList_, 5);
+        InstantiateDestory(sourceCactusDestroy_02, ref cactus02DestroyEffectList_, 5);
         InstantiateDestory(sourceFlowerpotDestroy_01, ref flowerPot01DestroyEffectList_, 5);
         InstantiateDestory(sourceFlowerpotDestroy_02, ref flowerPot02DestroyEffectList_, 5);
 
