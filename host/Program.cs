@@ -67,6 +67,7 @@ public static class Player
 		for (int i = 0; i < game.transform.childCount; i++) game.transform.GetChild(i).gameObject.SetActive(false);
 		Root<GameUIManager>();
 		Transform points = Root<MapManager>().transform.GetChild(0);
+		// Of the two within 150, a run's first draw of Random picks the second: the first pickup is at 60, all else ahead.
 		foreach (float distance in new[] { 110f, 60f, 200f, 280f })
 		{
 			Transform point = new GameObject("Point" + distance).transform;
@@ -115,7 +116,7 @@ public static class Player
 		Character character = car.AddComponent<Character>();
 		Serializer.Fields(typeof(Character)).First(f => f.Name == "rigidBody_").SetValue(character, car.GetComponent<Rigidbody>());
 		Fill(character);
-		car.transform.GetChild(0).gameObject.AddComponent<MeshRenderer>();
+		car.transform.Find("baseTrans_").gameObject.AddComponent<MeshRenderer>();
 		car.transform.Find("MinusHPEffect_").gameObject.AddComponent<AniEvent>().gameObject.AddComponent<MinusHPAnimation>();
 		foreach (string effect in new[] { "deadEffect_", "hpDownEffect_", "turboEffect_", "crashEffect_", "gunFireEffect_", "MinusHPEffect_" }) car.transform.Find(effect).gameObject.SetActive(false);
 		return car;

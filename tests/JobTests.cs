@@ -360,7 +360,8 @@ public class JobTests
 		using var p = new Play();
 		p.Race().Pickup();
 		Assert.True(p.Until(() => Shown("FX_Bullet(Clone)"), 10));
-		Assert.True(p.Until(() => EnemyManager.Instance.GetEnemyList.Any(e => e.CurrentHP < 3), 10));
+		Assert.True(p.Until(() => EnemyManager.Instance.GetEnemyList.Any(e => e.CurrentHP <= 1 && e.transform.Find("FX_Smoke").gameObject.activeSelf), 10));
+		Assert.True(p.Until(() => EnemyManager.Instance.GetEnemyList.Any(e => e.CurrentHP <= 0 && e.transform.Find("ExplosionSmall").gameObject.activeSelf), 10));
 	}
 
 	[Fact]

@@ -82,5 +82,9 @@ public sealed class Play : IDisposable
 	}
 
 	// A script's exception fails the test, as it would break the job.
-	public void Dispose() { Assert.Empty(Engine.Errors); }
+	public void Dispose()
+	{
+		Directory.Delete(save_, true);
+		Assert.Empty(Engine.Errors);
+	}
 }

@@ -175,7 +175,7 @@ namespace UnityEngine
 		// References into the copied hierarchy point at the copies.
 		static object Remap(object value, Dictionary<Object, Object> map)
 		{
-			if (value is Object o) return !ReferenceEquals(o, null) && map.TryGetValue(o, out Object copy) ? copy : value;
+			if (value is Object o) return map.TryGetValue(o, out Object copy) ? copy : value;
 			if (value is Array array)
 			{
 				Array result = (Array)array.Clone();
