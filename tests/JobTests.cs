@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Xunit;
 using static Play;
 
@@ -14,13 +13,6 @@ public class JobTests
 	static float Turned(float from) { return ((Heading - from) % 360 + 540) % 360 - 180; }
 	static CheckPoint Point { get { return Get("CheckPoint(Clone)").GetComponent<CheckPoint>(); } }
 	static int Missions { get { return MapManager.instance_.CurrentCheckPointCnt; } }
-
-	internal static Product Paid(string id)
-	{
-		var product = new Product { receipt = "receipt" };
-		product.definition.id = id;
-		return product;
-	}
 
 	static bool Played(string clip)
 	{

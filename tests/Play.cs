@@ -71,6 +71,14 @@ public sealed class Play : IDisposable
 		}
 	}
 
+	// A paid purchase, as the store hands it to billing's callback.
+	public static UnityEngine.Purchasing.Product Paid(string id)
+	{
+		var product = new UnityEngine.Purchasing.Product { receipt = "receipt" };
+		product.definition.id = id;
+		return product;
+	}
+
 	public static string Output(Action run)
 	{
 		TextWriter console = Console.Out;

@@ -103,7 +103,7 @@ public class RuleTests
 	public void AnUnfinishedPurchaseIsGrantedAtStartUp()
 	{
 		using var p = new Play();
-		TORREREN_AppHelper.Instance.paidProduct_ = JobTests.Paid("gangstarvscops.unlockcar2.aos");
+		TORREREN_AppHelper.Instance.paidProduct_ = Paid("gangstarvscops.unlockcar2.aos");
 		p.Lobby();
 		Assert.True(Data.hpGradeList_.ContainsKey(2));
 		Assert.Null(TORREREN_AppHelper.Instance.paidProduct_);

@@ -264,14 +264,15 @@ namespace UnityEngine
 			if (nextScene_ != null) Load();
 		}
 
-		static List<MonoBehaviour> Behaviours()
+		// The components of type T on the active objects of the loaded scene.
+		internal static List<T> Active<T>()
 		{
-			return objects_.Where(o => o.activeInHierarchy).SelectMany(o => o.components_.OfType<MonoBehaviour>()).ToList();
+			return objects_.Where(o => o.activeInHierarchy).SelectMany(o => o.components_.OfType<T>()).ToList();
 		}
 
 		static void Starts()
 		{
-			foreach (MonoBehaviour mb in Behaviours())
+			foreach (MonoBehaviour mb in Active<MonoBehaviour>())
 				if (!mb.started_ && mb.enabled && mb.gameObject.activeInHierarchy)
 				{
 					mb.started_ = true;
@@ -281,7 +282,7 @@ namespace UnityEngine
 
 		internal static void Broadcast(string method)
 		{
-			foreach (MonoBehaviour mb in Behaviours())
+			foreach (MonoBehaviour mb in Active<MonoBehaviour>())
 				if (mb.started_ && mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, method);
 		}
 

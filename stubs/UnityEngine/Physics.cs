@@ -69,7 +69,7 @@ namespace UnityEngine
 
 		static List<BoxCollider> Boxes()
 		{
-			return Engine.objects_.Where(o => o.activeInHierarchy).SelectMany(o => o.components_.OfType<BoxCollider>()).Where(b => b.enabled).ToList();
+			return Engine.Active<BoxCollider>().Where(b => b.enabled).ToList();
 		}
 
 		static bool Cast(Ray ray, float maxDistance)
@@ -110,7 +110,7 @@ namespace UnityEngine
 		internal static void Step(float dt)
 		{
 			List<BoxCollider> boxes = Boxes();
-			foreach (Rigidbody body in Engine.objects_.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Rigidbody>()).Where(b => b != null).ToList())
+			foreach (Rigidbody body in Engine.Active<Rigidbody>())
 			{
 				if (body.isKinematic) continue;
 				if (body.constraints == RigidbodyConstraints.FreezeAll)

@@ -90,7 +90,7 @@ namespace UnityEngine
 	{
 		public static Camera main
 		{
-			get { return Engine.objects_.Where(o => o.tag == "MainCamera" && o.activeInHierarchy).Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null); }
+			get { return Engine.Active<Camera>().FirstOrDefault(c => c.tag == "MainCamera"); }
 		}
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
