@@ -130,6 +130,11 @@ public class JobTests
 		TORREREN_AppHelper.Instance.paidProduct_ = Paid("gangstarvscops.noads.android");
 		p.Do("click LoobyUIManager NoAdsIAP");
 		Assert.True(Data.buyNoAds_);
+		p.Do("click LoobyUIManager SelectCarRight", "wait 0.5");
+		TORREREN_AppHelper.Instance.paidProduct_ = Paid("gangstarvscops.unlockcar2.ios");
+		p.Do("click LoobyUIManager IOS_Restore_NonConsumable");
+		Assert.True(GameDataManager.Instance.CurrentGetCar());
+		Assert.True(Shown("playBtnObj_"));
 	}
 
 	[Fact]
