@@ -13,6 +13,14 @@ public class JobTests
 	static float Turned(float from) { return ((Heading - from) % 360 + 540) % 360 - 180; }
 	static CheckPoint Point { get { return Get("CheckPoint(Clone)").GetComponent<CheckPoint>(); } }
 	static int Missions { get { return MapManager.instance_.CurrentCheckPointCnt; } }
+	static float Speed { get { return Car.GetComponent<Rigidbody>().velocity.magnitude; } }
+
+	static float Covered(Play p)
+	{
+		Vector3 from = Car.transform.position;
+		p.Do("wait 0.5");
+		return (Car.transform.position - from).magnitude;
+	}
 
 	static bool Played(string clip)
 	{
@@ -286,12 +294,20 @@ public class JobTests
 		using var p = new Play();
 		p.Race().Do("click GameUIManager CharacterBoost");
 		Assert.False(Shown("turboEffect_"));
+		// Backing up while the gauge fills leaves the ground ahead for the boost.
+		p.Do("touch 300 360 1000 360");
 		Assert.True(p.Until(() => Fill("turboImage_") == 1f, 10));
+		p.Do("touch", "wait 1.5");
+		float before = Covered(p), own = Speed;
 		p.Do("click GameUIManager CharacterBoost");
 		Assert.Equal(0f, Fill("turboImage_"));
 		Assert.True(Shown("turboEffect_"));
-		p.Do("wait 3.1");
+		Assert.True(Covered(p) > before * 1.2f);
+		Assert.True(Speed > own * 1.5f);
+		p.Do("wait 2.6");
 		Assert.False(Shown("turboEffect_"));
+		p.Do("wait 3");
+		Assert.InRange(Speed, own * 0.8f, own * 1.2f);
 	}
 
 	[Fact]

@@ -246,7 +246,7 @@ public class Character : Actor
 				if (!frontMoving_) {
 					currentTouque_ *= -1f;
 				}
-				wheelCtrl_ [iWheel].motorTorque = currentTouque_;
+				wheelCtrl_ [iWheel].motorTorque = boost_ && frontMoving_ ? 400 : currentTouque_;
 			}
 		}
 		else 
@@ -268,7 +268,7 @@ public class Character : Actor
 				} else {
 					wheelCtrl_ [iWheel].brakeTorque = 0f;
 				}
-				wheelCtrl_ [iWheel].motorTorque = currentTouque_;
+				wheelCtrl_ [iWheel].motorTorque = boost_ && frontMoving_ ? 400 : currentTouque_;
 			}
 		}
 	}
