@@ -143,6 +143,10 @@ public class JobTests
 		p.Do("click LoobyUIManager IOS_Restore_NonConsumable");
 		Assert.True(GameDataManager.Instance.CurrentGetCar());
 		Assert.True(Shown("playBtnObj_"));
+		// Play 1 is one where the config asks for an interstitial (job 11's test sees it unpaid).
+		string back = Output(() => p.Race().Do("click GameUIManager OnClickLobbyBackBtn", "wait 0.1"));
+		Assert.Equal(1, GameDataManager.Instance.PlayCnt);
+		Assert.DoesNotContain("InterAds", back);
 	}
 
 	[Fact]

@@ -1018,7 +1018,7 @@ public class LoobyUIManager : MonoBehaviour
             return;
         }
 
-        if (!GameDataManager.Instance.GetPlayerData.adsOn_Off_)
+        if (!GameDataManager.Instance.GetPlayerData.adsOn_Off_ || playerData.buyNoAds_)
         {
             return;
         }
