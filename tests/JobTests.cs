@@ -403,7 +403,8 @@ public class JobTests
 		using var p = new Play();
 		p.Race();
 		Assert.True(p.Until(() => Missions == 1));
-		p.Busted();
+		// Backing up until busted makes this first game a long one.
+		p.Do("touch 300 360 1000 360").Busted().Do("touch");
 		Assert.Null(Music);
 		int score = int.Parse(Text("totalReward_"));
 		string log = Output(() => p.Do("click GameUIManager OnClickBustedResult"));
@@ -413,11 +414,26 @@ public class JobTests
 		Assert.Equal("500", Text("bonusText_"));
 		Assert.Equal((uint)score + 500, GameDataManager.Instance.MyGold);
 		Assert.Contains("Leaderboard leaderboard_mission 1", log);
+		int[] time = Text("resultTime_").Split(':').Select(int.Parse).ToArray();
+		Assert.Contains($"Leaderboard leaderboard_driving_time {time[0] * 6000 + time[1] * 100 + time[2]}\n", log);
 		Assert.Equal(score + 500 >= 1000, log.Contains("achievement_progamer_1"));
 		p.Restart();
 		p.Lobby();
 		Assert.Equal((uint)score + 500, GameDataManager.Instance.MyGold);
 		Assert.Equal(1, Data.bestMission_);
+		// A later game with more missions in less time is the one the ranking shows.
+		p.Do("click LoobyUIManager OnCilckRaceStart").Playing().Busted();
+		Get("missionCnt_").GetComponent<UnityEngine.UI.Text>().text = "2";
+		log = Output(() => p.Do("click GameUIManager OnClickBustedResult"));
+		Assert.DoesNotContain("leaderboard_driving_time", log);
+		string shorter = Text("resultTime_");
+		Assert.True(string.CompareOrdinal(shorter, string.Join(":", time.Select(t => t.ToString("00")))) < 0);
+		p.Do("click GameUIManager OnClickLobbyBackBtn").Lobby().Do("click LoobyUIManager OnClickRanking");
+		Assert.Equal("2", Text("myMission_"));
+		Assert.Equal(shorter, Text("myTime_"));
+		Transform row = Get("rankItemResource_(Clone)").transform;
+		Assert.Equal("2", row.Find("missionCntText_").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Equal(shorter, row.Find("timeText_").GetComponent<UnityEngine.UI.Text>().text);
 	}
 
 	[Fact]

@@ -37,7 +37,11 @@ public sealed class Play : IDisposable
 	// The very first race shows how to play; closing it starts the race.
 	public Play Race()
 	{
-		Lobby().Do("click LoobyUIManager OnCilckRaceStart", "click popupUIObject_ OnClickHowToPlayClose");
+		return Lobby().Do("click LoobyUIManager OnCilckRaceStart", "click popupUIObject_ OnClickHowToPlayClose").Playing();
+	}
+
+	public Play Playing()
+	{
 		Assert.True(Until(() => GameManager.instance_ != null && GameManager.instance_.GetGameState == Defines.GAME_STATE.PLAYING, 5));
 		return this;
 	}

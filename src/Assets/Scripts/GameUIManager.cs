@@ -397,7 +397,7 @@ public class GameUIManager : MonoBehaviour
 		{
 			GameDataManager.Instance.GetPlayerData.bestMission_ = missionCnt;
 			TORREREN_AppHelper.Instance.GPGS_AGC_SendLeaderboardScore(missionCnt, Achievement.ACHI_ID.Leaderboard_Mission);
-			if(GameDataManager.Instance.GetPlayerData.bestPlayTime_ < fGamePlayTime_)
+			bool bestPlayTime = GameDataManager.Instance.GetPlayerData.bestPlayTime_ < fGamePlayTime_;
 			{
 				GameDataManager.Instance.GetPlayerData.bestPlayTime_ = fGamePlayTime_;
 				// 베스트 플레이 시간
@@ -413,13 +413,11 @@ public class GameUIManager : MonoBehaviour
 				}
 				int minute = (int)fGamePlayTime_ / 60;
 				int second = (int)fGamePlayTime_ % 60;
-				int test2 = millsecond * 100;
+				int test2 = millsecond;
 				long test3 = minute * 6000 + (second * 100 + test2);
-				TORREREN_AppHelper.Instance.GPGS_AGC_SendLeaderboardScore(test3, Achievement.ACHI_ID.Leaderboard_Driving_Time);
+				if(bestPlayTime) TORREREN_AppHelper.Instance.GPGS_AGC_SendLeaderboardScore(test3, Achievement.ACHI_ID.Leaderboard_Driving_Time);
 				playTimeString = string.Format("{0:00}{1:00}{2:00}", minute, second, millsecond);
 			}
-			else
-				GameDataManager.Instance.GetPlayerData.bestPlayTime_ = fGamePlayTime_;
 			
 			if(missionCnt > 999) missionCnt = 999;
 			string mmss = string.Format("{0}{1}", missionCnt, playTimeString);
