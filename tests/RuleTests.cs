@@ -90,6 +90,17 @@ public class RuleTests
 	}
 
 	[Fact]
+	public void HowToPlayClosedWithThePopupStaysClosedAndStartsNoRace()
+	{
+		using var p = new Play();
+		p.Lobby().Do("click LoobyUIManager OnCilckRaceStart", "key Escape", "click LoobyUIManager OnClickOption");
+		Assert.True(Shown("popupUIObject_"));
+		Assert.False(Shown("howToPlayObj_"));
+		p.Do("click popupUIObject_ OnClickHowToPlayClose", "wait 2");
+		Assert.Equal("LobbyHome", Engine.Scene);
+	}
+
+	[Fact]
 	public void UnpaidBillingGrantsNothing()
 	{
 		using var p = new Play();

@@ -31,12 +31,20 @@ public class LobbyPopupUI : MonoBehaviour
     public void OnClickHowToPlayClose()
     {
         howToPlayObj_.SetActive(false);
-        gameObject.SetActive(false);
 
         if (howToPlayClose_ != null)
         {
             howToPlayClose_();
         }
+        gameObject.SetActive(false);
+    }
+
+    //▶ 팝업이 닫히면 그 안의 창도 닫고 콜백은 버림
+    void OnDisable()
+    {
+        howToPlayObj_.SetActive(false);
+        reviewObj_.SetActive(false);
+        howToPlayClose_ = null;
     }
 
     //▶ 평가창
