@@ -30,8 +30,6 @@ public class LobbyPopupUI : MonoBehaviour
 
     public void OnClickHowToPlayClose()
     {
-        howToPlayObj_.SetActive(false);
-
         if (howToPlayClose_ != null)
         {
             howToPlayClose_();
