@@ -22,6 +22,19 @@ public class JobTests
 		return (Car.transform.position - from).magnitude;
 	}
 
+	// Steers toward the check point and boosts when the gauge is full, as a player would, until that many missions are done.
+	static bool Drive(Play p, int missions)
+	{
+		return p.Until(() =>
+		{
+			Vector3 to = MapManager.instance_.CheckPointPosition - Car.transform.position;
+			float turn = ((Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg - Heading) % 360 + 540) % 360 - 180;
+			p.Do(turn > 8 ? "touch 1000 360" : turn < -8 ? "touch 200 360" : "touch");
+			if (Fill("turboImage_") == 1f) p.Do("click GameUIManager CharacterBoost");
+			return Missions == missions;
+		});
+	}
+
 	static bool Played(string clip)
 	{
 		var keys = (List<string>)typeof(SoundManager).GetField("effectKeyList_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SoundManager.s_Inst);
@@ -403,8 +416,8 @@ public class JobTests
 		using var p = new Play();
 		p.Race();
 		Assert.True(p.Until(() => Missions == 1));
-		// Backing up until busted makes this first game a long one.
-		p.Do("touch 300 360 1000 360").Busted().Do("touch");
+		// Circling for a while makes this first game a long one.
+		p.Do("touch 1000 360", "wait 25", "touch").Busted();
 		Assert.Null(Music);
 		int score = int.Parse(Text("totalReward_"));
 		string log = Output(() => p.Do("click GameUIManager OnClickBustedResult"));
@@ -422,8 +435,9 @@ public class JobTests
 		Assert.Equal((uint)score + 500, GameDataManager.Instance.MyGold);
 		Assert.Equal(1, Data.bestMission_);
 		// A later game with more missions in less time is the one the ranking shows.
-		p.Do("click LoobyUIManager OnCilckRaceStart").Playing().Busted();
-		Get("missionCnt_").GetComponent<UnityEngine.UI.Text>().text = "2";
+		p.Do("click LoobyUIManager OnCilckRaceStart").Playing();
+		Assert.True(Drive(p, 2));
+		p.Do("touch").Busted();
 		log = Output(() => p.Do("click GameUIManager OnClickBustedResult"));
 		Assert.DoesNotContain("leaderboard_driving_time", log);
 		string shorter = Text("resultTime_");
