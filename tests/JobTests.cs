@@ -28,7 +28,7 @@ public class JobTests
 		return p.Until(() =>
 		{
 			Vector3 to = MapManager.instance_.CheckPointPosition - Car.transform.position;
-			float turn = ((Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg - Heading) % 360 + 540) % 360 - 180;
+			float turn = -Turned(Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg);
 			p.Do(turn > 8 ? "touch 1000 360" : turn < -8 ? "touch 200 360" : "touch");
 			if (Fill("turboImage_") == 1f) p.Do("click GameUIManager CharacterBoost");
 			return Missions == missions;
