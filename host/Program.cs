@@ -32,7 +32,6 @@ public static class Player
 
 	public static void Boot(string dataPath)
 	{
-		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Engine.Reset();
 		Directory.CreateDirectory(dataPath);
 		Application.persistentDataPath = dataPath;
@@ -203,13 +202,13 @@ public static class Player
 		switch (w[0])
 		{
 			case "wait":
-				for (int i = 0; i < Math.Round(float.Parse(w[1]) * 60) && !Engine.Quit; i++) Engine.Frame(frame_);
+				for (int i = 0; i < Math.Round(float.Parse(w[1], CultureInfo.InvariantCulture) * 60) && !Engine.Quit; i++) Engine.Frame(frame_);
 				break;
 			case "click":
 				Click(w[1], w[2], w.Length > 3 ? w[3] : null);
 				break;
 			case "touch":
-				Input.SetTouches(Enumerable.Range(0, (w.Length - 1) / 2).Select(i => new Vector2(float.Parse(w[1 + 2 * i]), float.Parse(w[2 + 2 * i]))).ToArray());
+				Input.SetTouches(Enumerable.Range(0, (w.Length - 1) / 2).Select(i => new Vector2(float.Parse(w[1 + 2 * i], CultureInfo.InvariantCulture), float.Parse(w[2 + 2 * i], CultureInfo.InvariantCulture))).ToArray());
 				break;
 			case "key":
 				Input.PressKey(Enum.Parse<KeyCode>(w[1]));

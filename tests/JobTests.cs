@@ -123,7 +123,7 @@ public class JobTests
 	{
 		using var p = new Play();
 		p.Lobby().Do("click LoobyUIManager SelectCarRight", "wait 0.5");
-		GameDataManager.Instance.MyGold = 2000;
+		GameDataManager.Instance.MyGold = 1999;
 		p.Do("click LoobyUIManager OnClickBuyCar false");
 		Assert.False(Shown("buyObject_"));
 		GameDataManager.Instance.MyGold = 5000;
@@ -165,14 +165,19 @@ public class JobTests
 	[Fact]
 	public void RankingShowsMyBestAndTheTopList()
 	{
-		using var p = new Play();
-		p.Race();
-		Assert.True(p.Until(() => Missions == 1));
-		p.Busted().Do("click GameUIManager OnClickBustedResult", "click GameUIManager OnClickLobbyBackBtn");
+		// A device whose culture writes a decimal comma; no best time yet is a whole number of seconds.
+		using var p = new Play("de-DE");
 		p.Lobby().Do("click LoobyUIManager OnClickRanking");
+		Assert.Equal("00:00:00", Text("myTime_"));
+		p.Do("click LoobyUIManager OnClickPopupClose").Race();
+		Assert.True(p.Until(() => Missions == 1));
+		p.Busted().Do("click GameUIManager OnClickBustedResult");
+		string time = Text("resultTime_");
+		p.Do("click GameUIManager OnClickLobbyBackBtn").Lobby().Do("click LoobyUIManager OnClickRanking");
 		Assert.Equal("Guest", Text("myNickname_"));
 		Assert.Equal("1", Text("myMission_"));
-		Assert.Matches(@"^00:\d\d:\d\d$", Text("myTime_"));
+		Assert.Matches(@"^00:\d\d:\d\d$", time);
+		Assert.Equal(time, Text("myTime_"));
 		Transform item = Get("rankItemResource_(Clone)").transform;
 		Assert.Equal("Guest", item.Find("nicknameText_").GetComponent<UnityEngine.UI.Text>().text);
 		Assert.Equal("1", item.Find("missionCntText_").GetComponent<UnityEngine.UI.Text>().text);
@@ -330,12 +335,13 @@ public class JobTests
 	[Fact]
 	public void PickupStartsTheEscape()
 	{
-		using var p = new Play();
+		using var p = new Play("de-DE");
 		p.Race().Do("wait 0.1");
 		Assert.False(Shown("gameTimeText_"));
 		p.Pickup();
 		Assert.True(p.Until(() => Played(Defines.STATIC_DATA.SOUND_POLICE_RATIO), 2.5f));
 		Assert.True(Shown("gameTimeText_"));
+		Assert.Matches(@"^00:0[12]:\d\d$", Text("gameTimeText_"));
 		Assert.Equal("Escaper", Music);
 		Assert.True(Police > 0);
 		Assert.Equal(Color.red, Point.GetComponent<MeshRenderer>().sharedMaterial.color);
@@ -387,9 +393,19 @@ public class JobTests
 	[Fact]
 	public void CarShootsThePoliceInRange()
 	{
-		using var p = new Play();
+		// The weapon's data read on a device whose culture writes a decimal comma: the pistol fires every 0.5 s.
+		using var p = new Play("de-DE");
 		p.Race().Pickup();
 		Assert.True(p.Until(() => Shown("FX_Bullet(Clone)"), 10));
+		int shots = 0;
+		bool flash = true;
+		p.Until(() =>
+		{
+			if (Shown("gunFireEffect_") && !flash) shots++;
+			flash = Shown("gunFireEffect_");
+			return false;
+		}, 1.2f);
+		Assert.Equal(2, shots);
 		Assert.True(p.Until(() => EnemyManager.Instance.GetEnemyList.Any(e => e.CurrentHP <= 1 && e.transform.Find("FX_Smoke").gameObject.activeSelf), 10));
 		Assert.True(p.Until(() => EnemyManager.Instance.GetEnemyList.Any(e => e.CurrentHP <= 0 && e.transform.Find("ExplosionSmall").gameObject.activeSelf), 10));
 	}
@@ -558,6 +574,16 @@ public class JobTests
 		Assert.Equal(3, Data.bestMission_);
 		Assert.False(Data.bgm_);
 		Assert.Equal(2, Data.AppOpenCnt_);
+		// A save file left empty by an interrupted write, or lost, starts afresh.
+		string save = System.IO.Path.Combine(Application.persistentDataPath, "GangStarPlayerData.dat");
+		System.IO.File.WriteAllBytes(save, new byte[0]);
+		p.Restart();
+		p.Lobby();
+		Assert.Equal("0", Text("myGold_"));
+		System.IO.File.Delete(save);
+		p.Restart();
+		p.Lobby();
+		Assert.Equal(1, Data.AppOpenCnt_);
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -8,12 +9,12 @@ using Xunit;
 // The game keeps its singletons in statics: one run at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One run of the program on a fresh save folder, driven by the host's typed commands.
+// One run of the program on a fresh save folder, driven by the host's typed commands, in the device's culture (invariant unless given).
 public sealed class Play : IDisposable
 {
 	readonly string save_ = Path.Combine(Path.GetTempPath(), "chase-tests", Guid.NewGuid().ToString("N"));
 
-	public Play() { Player.Boot(save_); }
+	public Play(string culture = "") { CultureInfo.CurrentCulture = new CultureInfo(culture); Player.Boot(save_); }
 	public void Restart() { Player.Boot(save_); }
 
 	public Play Do(params string[] commands)

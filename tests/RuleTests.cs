@@ -61,7 +61,7 @@ public class RuleTests
 		float aim = Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg;
 		float[] spread = Engine.Objects.Where(o => o.name == "FX_Bullet(Clone)" && o.activeSelf)
 			.Select(o => Mathf.Repeat(o.transform.localEulerAngles.y - aim + 180, 360) - 180).OrderBy(a => a).ToArray();
-		Assert.Equal(new float[] { -15, -10, -5, 0, 5, 10 }, spread.Select(a => (float)System.Math.Round(a)).ToArray());
+		Assert.Equal(new float[] { -15, -9, -3, 3, 9, 15 }, spread.Select(a => (float)System.Math.Round(a)).ToArray());
 	}
 
 	[Fact]

@@ -65,7 +65,7 @@ public class BulletManager : ObjectPool<Bullet>
                 Quaternion newRot = Quaternion.Euler(0, angle, 0);
                 newBullet.transform.localRotation = newRot;
                 newBullet.SetTarget(_trans.localPosition);
-                angle += fAngle/6;
+                angle += fAngle/5;
             }
         }
         else

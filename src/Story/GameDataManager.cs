@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 using System;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
@@ -239,7 +240,7 @@ public class GameDataManager : MonoBehaviour
     bool LoadPlayerData()
     {
         BinaryFormatter formatter = new BinaryFormatter();
-        FileStream file = File.Open(Application.persistentDataPath + "/GangStarPlayerData.dat", FileMode.Open);
+        FileStream file = File.Open(Application.persistentDataPath + "/GangStarPlayerData.dat", FileMode.OpenOrCreate);
 
         if(null == file)
         {
@@ -252,6 +253,10 @@ public class GameDataManager : MonoBehaviour
         }
         
         file.Close();
+        if (null == playerData_)
+        {
+            SavePlayerData(true);   // lost or empty file
+        }
 
         return true;
     }
@@ -283,14 +288,14 @@ public class GameDataManager : MonoBehaviour
             Defines.CarData tempData;
             tempData = new Defines.CarData();
 
-            tempData.id_ = (int)double.Parse(carData_.GetcarNo(i));
+            tempData.id_ = (int)double.Parse(carData_.GetcarNo(i), CultureInfo.InvariantCulture);
             tempData.name_ = carData_.GetcarName(i);
             tempData.prefabName_ = carData_.GetprefabName(i);
-            tempData.price_ = (float)double.Parse(carData_.GetcarPrice(i));
-            tempData.speed_ = (float)double.Parse(carData_.GetcarSpeed(i));
-            tempData.turbo_ = ((float)double.Parse(carData_.GetcarTurbo(i)));
-            tempData.gunType_ = (Defines.GUN_TYPE)(int)double.Parse(carData_.GetcarGuntype(i));
-            tempData.carHP_ = (int)double.Parse(carData_.GetcarHealth(i));
+            tempData.price_ = (float)double.Parse(carData_.GetcarPrice(i), CultureInfo.InvariantCulture);
+            tempData.speed_ = (float)double.Parse(carData_.GetcarSpeed(i), CultureInfo.InvariantCulture);
+            tempData.turbo_ = ((float)double.Parse(carData_.GetcarTurbo(i), CultureInfo.InvariantCulture));
+            tempData.gunType_ = (Defines.GUN_TYPE)(int)double.Parse(carData_.GetcarGuntype(i), CultureInfo.InvariantCulture);
+            tempData.carHP_ = (int)double.Parse(carData_.GetcarHealth(i), CultureInfo.InvariantCulture);
 
             tempData.prefabObj_ = Resources.Load("Prefab/Character/" + tempData.prefabName_) as GameObject;
             carDataList_.Add(tempData);
@@ -301,12 +306,12 @@ public class GameDataManager : MonoBehaviour
             Defines.EnemyData tempData;
             tempData = new Defines.EnemyData();
 
-            tempData.id_ = (int)double.Parse(enemyData_.GetenemyNo(i));
+            tempData.id_ = (int)double.Parse(enemyData_.GetenemyNo(i), CultureInfo.InvariantCulture);
             tempData.name_ = enemyData_.GetenemyName(i);
             tempData.prefabName_ = enemyData_.GetprefabName(i);
-            tempData.rewardPrice_ = (float)double.Parse(enemyData_.GetenemyRewardprice(i));
-            tempData.speed_ = (float)double.Parse(enemyData_.GetenemySpeed(i));
-            tempData.type_ = (int)double.Parse(enemyData_.GetenemyType(i));
+            tempData.rewardPrice_ = (float)double.Parse(enemyData_.GetenemyRewardprice(i), CultureInfo.InvariantCulture);
+            tempData.speed_ = (float)double.Parse(enemyData_.GetenemySpeed(i), CultureInfo.InvariantCulture);
+            tempData.type_ = (int)double.Parse(enemyData_.GetenemyType(i), CultureInfo.InvariantCulture);
 
             enemyDataList_.Add(tempData);
         }
@@ -315,15 +320,15 @@ public class GameDataManager : MonoBehaviour
         {
             Defines.WeaponData tempData;
             tempData = new Defines.WeaponData();
-            tempData.id_ = (int)double.Parse(weaponData_.GetweaponNo(i));
+            tempData.id_ = (int)double.Parse(weaponData_.GetweaponNo(i), CultureInfo.InvariantCulture);
             tempData.weaponName_ = weaponData_.GetweaponName(i);
             tempData.prefabName_ = weaponData_.GetprefabName(i);
-            tempData.damage_ = (float)double.Parse(weaponData_.GetweaponDamag(i));
-            tempData.range_ = (float)double.Parse(weaponData_.GetweaponRange(i));
-            tempData.speed_ = (float)double.Parse(weaponData_.GetweaponSpeed(i));
-            tempData.magazineBullet_ = (int)double.Parse(weaponData_.GetweaponBullets(i));
-            tempData.interval_ = (float)double.Parse(weaponData_.GetweaponInterval(i));
-            tempData.reloadTime_ = (float)double.Parse(weaponData_.Getreload(i));
+            tempData.damage_ = (float)double.Parse(weaponData_.GetweaponDamag(i), CultureInfo.InvariantCulture);
+            tempData.range_ = (float)double.Parse(weaponData_.GetweaponRange(i), CultureInfo.InvariantCulture);
+            tempData.speed_ = (float)double.Parse(weaponData_.GetweaponSpeed(i), CultureInfo.InvariantCulture);
+            tempData.magazineBullet_ = (int)double.Parse(weaponData_.GetweaponBullets(i), CultureInfo.InvariantCulture);
+            tempData.interval_ = (float)double.Parse(weaponData_.GetweaponInterval(i), CultureInfo.InvariantCulture);
+            tempData.reloadTime_ = (float)double.Parse(weaponData_.Getreload(i), CultureInfo.InvariantCulture);
 
             weaponDataList_.Add(tempData);
         }
@@ -333,12 +338,12 @@ public class GameDataManager : MonoBehaviour
             Defines.CheckPointData tempData;
             tempData = new Defines.CheckPointData();
 
-            tempData.checkCnt_ = (float)double.Parse(checkPointData_.GetcheckPointDistance(i));
-            tempData.minReward_ = (int)double.Parse(checkPointData_.GetminReward(i));
-            tempData.enemyMaxCnt_ = (int)double.Parse(checkPointData_.GetmaxReward(i));
-            tempData.deceaseTime_ = (float)double.Parse(checkPointData_.GetdecreaseTime(i));
-            tempData.deceaseDuration_ = (float)double.Parse(checkPointData_.GetdeceraseDuration(i));
-            tempData.deceaseReward_ = (int)double.Parse(checkPointData_.GetdecreaseReward(i));
+            tempData.checkCnt_ = (float)double.Parse(checkPointData_.GetcheckPointDistance(i), CultureInfo.InvariantCulture);
+            tempData.minReward_ = (int)double.Parse(checkPointData_.GetminReward(i), CultureInfo.InvariantCulture);
+            tempData.enemyMaxCnt_ = (int)double.Parse(checkPointData_.GetmaxReward(i), CultureInfo.InvariantCulture);
+            tempData.deceaseTime_ = (float)double.Parse(checkPointData_.GetdecreaseTime(i), CultureInfo.InvariantCulture);
+            tempData.deceaseDuration_ = (float)double.Parse(checkPointData_.GetdeceraseDuration(i), CultureInfo.InvariantCulture);
+            tempData.deceaseReward_ = (int)double.Parse(checkPointData_.GetdecreaseReward(i), CultureInfo.InvariantCulture);
             checkPointDataList_.Add(tempData);
         }
 
@@ -347,25 +352,25 @@ public class GameDataManager : MonoBehaviour
             Defines.UpgradeValue tempData;
             tempData = new Defines.UpgradeValue();
             
-            if(!upgradeValueList_.ContainsKey((int)double.Parse(upgradeData_.GetcarNo(i))))
+            if(!upgradeValueList_.ContainsKey((int)double.Parse(upgradeData_.GetcarNo(i), CultureInfo.InvariantCulture)))
             {
                 // Not Key
-                tempData.grade_ = (int)double.Parse(upgradeData_.Getgrade(i));
-                tempData.hp_ = (int)double.Parse(upgradeData_.GetCarHP(i));
-                tempData.speed_ = (float)double.Parse(upgradeData_.GetCarSpeed(i));
+                tempData.grade_ = (int)double.Parse(upgradeData_.Getgrade(i), CultureInfo.InvariantCulture);
+                tempData.hp_ = (int)double.Parse(upgradeData_.GetCarHP(i), CultureInfo.InvariantCulture);
+                tempData.speed_ = (float)double.Parse(upgradeData_.GetCarSpeed(i), CultureInfo.InvariantCulture);
 
                 List<Defines.UpgradeValue> tempList = new List<Defines.UpgradeValue>();
                 tempList.Add(tempData);
-                upgradeValueList_[(int)double.Parse(upgradeData_.GetcarNo(i))] = tempList;
+                upgradeValueList_[(int)double.Parse(upgradeData_.GetcarNo(i), CultureInfo.InvariantCulture)] = tempList;
             }
             else
             {
                 // have already key
-                tempData.grade_ = (int)double.Parse(upgradeData_.Getgrade(i));
-                tempData.hp_ = (int)double.Parse(upgradeData_.GetCarHP(i));
-                tempData.speed_ = (float)double.Parse(upgradeData_.GetCarSpeed(i));
+                tempData.grade_ = (int)double.Parse(upgradeData_.Getgrade(i), CultureInfo.InvariantCulture);
+                tempData.hp_ = (int)double.Parse(upgradeData_.GetCarHP(i), CultureInfo.InvariantCulture);
+                tempData.speed_ = (float)double.Parse(upgradeData_.GetCarSpeed(i), CultureInfo.InvariantCulture);
 
-                List<Defines.UpgradeValue> tempList = upgradeValueList_[(int)double.Parse(upgradeData_.GetcarNo(i))];
+                List<Defines.UpgradeValue> tempList = upgradeValueList_[(int)double.Parse(upgradeData_.GetcarNo(i), CultureInfo.InvariantCulture)];
                 tempList.Add(tempData);
             }
         }

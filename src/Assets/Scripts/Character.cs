@@ -144,7 +144,8 @@ public class Character : Actor
 			}
 
 			if (Time.time - intervalTime > weaponData_.interval_ && targetEnemy.IsLive && magazine_ > 0) {
-				SoundManager.s_Inst.PlayEffect (transform.localPosition, "Sounds/" + Defines.STATIC_DATA.SOUND_GUN_SHOT);
+				if (GameDataManager.Instance.GetPlayerData.sfx_)
+					SoundManager.s_Inst.PlayEffect (transform.localPosition, "Sounds/" + Defines.STATIC_DATA.SOUND_GUN_SHOT);
 				BulletManager.Instance.BulletFire (transform, targetEnemy.transform, weaponData_, gunType_);
 				gunFireEffect_.SetActive (true);
 				Invoke ("DisableGunFire", 0.2f);

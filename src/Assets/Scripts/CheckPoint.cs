@@ -80,7 +80,7 @@ public class CheckPoint : MonoBehaviour {
 	}
 	
 	void OnTriggerEnter(Collider other) {
-		if (other.tag.Equals("Player")) {
+		if (other.tag.Equals("Player") && isActive_) {
 			isActive_ = false;
 			if (checkPointCnt_ == 0 && humanPac_.activeSelf) {
 				EnemyManager.Instance.IsRespwan = true;

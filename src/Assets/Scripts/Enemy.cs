@@ -70,7 +70,7 @@ public class Enemy : Actor
 			modelMatrial_ = model;
 		}
 
-		maxHP_ = currentHP_ = 3f;
+		maxHP_ = currentHP_;
 		maxMoterTouque = Random.Range (150, 190);
 		detectAngle_ = 1.0f;
 		detectDistance_ = 10f;
@@ -92,6 +92,7 @@ public class Enemy : Actor
 	public override void Dead()
 	{
 		base.Dead ();
+		isLive_ = false;
 		deadEffect_.SetActive (true);
 		baseTrans_.gameObject.SetActive (false);
 		Invoke ("DestroyEnemy", 1f);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
@@ -168,7 +169,7 @@ public class GameUIManager : MonoBehaviour
 
 				fGamePlayTime_ = Time.time - GameManager.instance_.GamePlayTime - pauseAccumulateTime_;
 
-				string[] timeArr = fGamePlayTime_.ToString().Split(new char[1]{'.'});
+				string[] timeArr = fGamePlayTime_.ToString(CultureInfo.InvariantCulture).Split(new char[1]{'.'});
 				if(timeArr.Length > 1) //0이 아니라면
 				{
 					int millsecond = 0;
@@ -176,7 +177,7 @@ public class GameUIManager : MonoBehaviour
 					{
 						millsecond = int.Parse(timeArr[1].Substring(0, 2));
 					}
-					else millsecond = int.Parse(timeArr[1]);
+					else millsecond = int.Parse(timeArr[1]) * 10;
 
 					int minute = (int)fGamePlayTime_ / 60;
 					gameTimeText_.text = string.Format("{0:00}:{1:00}:{2:00}", minute, (int)fGamePlayTime_ % 60, millsecond);
@@ -345,7 +346,8 @@ public class GameUIManager : MonoBehaviour
 			TORREREN_AppHelper.Instance.FB_LogEvent("Game_Result");
 		}
 
-		SoundManager.s_Inst.PlayEffect(Vector3.zero, "Sounds/" + Defines.STATIC_DATA.SOUND_BUTTON_CLICK);
+		if(GameDataManager.Instance.GetPlayerData.sfx_ == true)
+			SoundManager.s_Inst.PlayEffect(Vector3.zero, "Sounds/" + Defines.STATIC_DATA.SOUND_BUTTON_CLICK);
 
 		StartCoroutine(ResultCountSetting());
 	}
@@ -401,7 +403,7 @@ public class GameUIManager : MonoBehaviour
 			{
 				GameDataManager.Instance.GetPlayerData.bestPlayTime_ = fGamePlayTime_;
 				// 베스트 플레이 시간
-				string[] timeArr = fGamePlayTime_.ToString().Split(new char[1]{'.'});
+				string[] timeArr = fGamePlayTime_.ToString(CultureInfo.InvariantCulture).Split(new char[1]{'.'});
 				int millsecond = 0;
 				if(timeArr.Length > 1) //0이 아니라면
 				{
@@ -409,7 +411,7 @@ public class GameUIManager : MonoBehaviour
 					{
 						millsecond = int.Parse(timeArr[1].Substring(0, 2));
 					}
-					else millsecond = int.Parse(timeArr[1]);
+					else millsecond = int.Parse(timeArr[1]) * 10;
 				}
 				int minute = (int)fGamePlayTime_ / 60;
 				int second = (int)fGamePlayTime_ % 60;

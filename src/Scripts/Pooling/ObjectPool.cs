@@ -37,7 +37,7 @@ public abstract class ObjectPool<T> : MonoBehaviour where T : Component
 
 	protected T GetPoolingObject()
 	{
-		if (poolingList_.Count > 0)
+		if (poolingList_.Count == 0)
 			return null;
 		T visibleObject = poolingList_.Find(delegate(T t) { return !t.gameObject.activeSelf; });
 		if (visibleObject == null)

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class RankingPopup : MonoBehaviour
 {
@@ -30,7 +31,7 @@ public class RankingPopup : MonoBehaviour
         myMission_.text = GameDataManager.Instance.GetPlayerData.bestMission_.ToString();
 
         float fBestTime = GameDataManager.Instance.GetPlayerData.bestPlayTime_;
-        string[] sTemp = fBestTime.ToString().Split('.');
+        string[] sTemp = (fBestTime.ToString(CultureInfo.InvariantCulture) + ".0").Split('.'); // whole seconds too
         if (sTemp.Length > 1)
         {
             int iMilliSec = 0;
@@ -40,7 +41,7 @@ public class RankingPopup : MonoBehaviour
             }
             else
             {
-                iMilliSec = int.Parse(sTemp[1]);
+                iMilliSec = int.Parse(sTemp[1]) * 10;
             }
 
             int iMin = (int)fBestTime / 60;

@@ -292,7 +292,7 @@ public class LoobyUIManager : MonoBehaviour
                 if (_needGold >= 12800) hpUpgradeGold_.text = string.Format("{0:0,000}", _needGold);
                 else hpUpgradeGold_.text = _needGold.ToString();
 
-                if (GameDataManager.Instance.MyGold > _needGold)
+                if (GameDataManager.Instance.MyGold >= _needGold)
                 {
                     upgradeHPImg_.color = Color.white;
                     upgradeHPBtn_.interactable = true;
@@ -332,7 +332,7 @@ public class LoobyUIManager : MonoBehaviour
                 if (_needGold >= 12800) speedUpgradeGold_.text = string.Format("{0:0,000}", _needGold);
                 else speedUpgradeGold_.text = _needGold.ToString();
 
-                if (GameDataManager.Instance.MyGold > _needGold)
+                if (GameDataManager.Instance.MyGold >= _needGold)
                 {
                     upgradeSPImg_.color = Color.white;
                     upgradeSPBtn_.interactable = true;
@@ -565,7 +565,7 @@ public class LoobyUIManager : MonoBehaviour
         if (_grade == 0) _needGold = 12800;
         else _needGold = (uint)(12800 * (_grade + _grade));
 
-        if (GameDataManager.Instance.MyGold > _needGold)
+        if (GameDataManager.Instance.MyGold >= _needGold)
         {
             playerData.speedGradeList_[selectCar_] += 1;
 
@@ -615,7 +615,7 @@ public class LoobyUIManager : MonoBehaviour
         if (_grade == 0) _needGold = 12800;
         else _needGold = (uint)(12800 * (_grade + _grade));
 
-        if (GameDataManager.Instance.MyGold > _needGold)
+        if (GameDataManager.Instance.MyGold >= _needGold)
         {
             playerData.hpGradeList_[selectCar_] += 1;
 
@@ -884,7 +884,7 @@ public class LoobyUIManager : MonoBehaviour
         else //인게임 골드로 결제
         {
             var _carData = GameDataManager.Instance.GetSelectCarData();
-            if (GameDataManager.Instance.MyGold > _carData.price_)
+            if (GameDataManager.Instance.MyGold >= _carData.price_)
             {
                 popupUIObject_.gameObject.SetActive(true);
 
